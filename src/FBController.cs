@@ -199,6 +199,7 @@ public class FBController : MonoBehaviour
 
     public void AppInvite()
     {
+        Facebook.Unity.FB.Mobile.AppInvite(new System.Uri("https://play.google.com/store/apps/details?id=com.castlegames.puzzlecastle"), callback: AppInviteCallback);
     }
     /// <summary>
     /// On success the player gets 50 turns and the no-turns panel is closed.
@@ -456,8 +457,8 @@ public class FBController : MonoBehaviour
         if (!CheckForAuthentication(result))
             return;
             
-        // count is increased before zero scores are skipped, so a skipped entry still uses up a
-        // rank. For example, scores 50, 0, 30 get ranks 1 and 3.
+        // Zero scores are skipped before counting, so they use up no rank. For example, scores 50,
+        // 0, 30 get ranks 1 and 2.
         int count = 0;
         Debugger.Log(result.RawResult);
         foreach (System.Collections.IList datas in result.ResultDictionary.Values)
@@ -465,9 +466,8 @@ public class FBController : MonoBehaviour
            
             foreach (System.Collections.IDictionary item in datas)
             {
-                count++;
-                
                 if (item["score"].ToString() == "0") continue; //invalid score
+                count++;
 
                 LoadUserPhotoAndSetRanking(item, count);
 

@@ -29,7 +29,7 @@ public class GameController : MonoBehaviour
     public StoreController store;
     public AdController ads;
     public SpawnController spawn;
-    public SocialController social;
+    public FBController social;
     GooglePlay google;
     public Achievements achievements;
     public ThemeController theme;
@@ -105,7 +105,7 @@ public class GameController : MonoBehaviour
         store = GetComponent<StoreController>();
         ads = GetComponent<AdController>();
         spawn = GetComponent<SpawnController>();
-        social = GetComponent<SocialController>();
+        social = GetComponent<FBController>();
         google = GetComponent<GooglePlay>();
         achievements = GetComponent<Achievements>();
         theme = GetComponent<ThemeController>();
@@ -359,6 +359,7 @@ public class GameController : MonoBehaviour
                     currentSpawn.transform.position = grid.FindNextFreeCell(element.x, element.y);
 
                     stats.UpdateTurnsLeft(true);
+                    spawn.MyTurn();
 
                     GetComponent<WeatherController>().Disaster();
 

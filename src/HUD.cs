@@ -635,7 +635,7 @@ public class HUD : MonoBehaviour {
     /// Acts only when show is true. A null or destroyed from hides the preview. A from without a to
     /// leaves it unchanged.
     /// </summary>
-    public void ShowUpgradeDisplay(bool show, Sprite from, Sprite to)
+    public void ShowUpgradeDisplay(bool show, Sprite from = null, Sprite to = null)
     {
         if (show)
         {

@@ -89,7 +89,9 @@ public class Placeholder : Element {
 
 	public void SetRandomItem(int item = -1) {
 		ready = true;
-		item = GetStashedItem ();
+		if (item == -1) {
+			item = GetStashedItem ();
+		}
 		bonus = false;
 		level = item == -1 ? ( easyMode ? Definitions.GetEasyRandomLevel () : Definitions.GetRandomLevel()) : item;
 		checkLevel = level;
