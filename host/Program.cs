@@ -116,15 +116,7 @@ public static class Host
         else ExecuteEvents.Execute(tile, data, ExecuteEvents.pointerUpHandler);
     }
 
-    public static T Get<T>(object target, string field)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(target);
-        }
-        throw new ArgumentException(target.GetType().Name + " has no field " + field);
-    }
+    public static T Get<T>(object target, string field) => (T)Scene.FieldOf(target, field).GetValue(target);
 
     static string SpriteName(SpriteRenderer renderer) => renderer.sprite ? renderer.sprite.name : ".";
 
