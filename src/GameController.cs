@@ -177,8 +177,11 @@ public class GameController : MonoBehaviour
             if (Input.GetMouseButtonUp(0))
             {
                 GameObject hit = grid.GetObjectAtMousePosition();
-                Element element = hit.GetComponent<Element>();
-                GetComponent<Tutorial>().CheckTutorial(element);
+                if (hit)
+                {
+                    Element element = hit.GetComponent<Element>();
+                    GetComponent<Tutorial>().CheckTutorial(element);
+                }
             }
         } 
     }
@@ -225,7 +228,11 @@ public class GameController : MonoBehaviour
                     {
                         if (grid.CheckUpgrade(currentSpawn.x, currentSpawn.y, currentSpawn.level, false, true))
                         {
-                            hud.ShowUpgradeDisplay(true, currentSpawn.GetSprite(currentSpawn.checkLevel), currentSpawn.GetSprite(currentSpawn.checkLevel + 1));
+                            hud.ShowUpgradeDisplay(true, currentSpawn.GetSprite(currentSpawn.checkLevel), currentSpawn.GetSprite(currentSpawn.checkLevel == 41 ? 25 : currentSpawn.checkLevel + 1));
+                        }
+                        else
+                        {
+                            hud.ShowUpgradeDisplay(true);
                         }
                     }
 				}
@@ -308,7 +315,7 @@ public class GameController : MonoBehaviour
                                 // Units are moved here, so the MoveAllUnits(true) that follows a
                                 // placement is skipped.
                                 movePlaceholder = false;
-                                element.PlaceItem(21);
+                                element.PlaceItem(21, false, false);
                                 grid.MoveAllUnits(false);
                                 element.PlaceItem(21, true);
 

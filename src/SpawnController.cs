@@ -12,6 +12,8 @@ public class SpawnController : MonoBehaviour
     int armySize = 3;
     [SerializeField]
     int turnsToGate = 20;
+    [SerializeField]
+    int life = 10;
 
     ArmyController army;
     int turns;
@@ -25,7 +27,7 @@ public class SpawnController : MonoBehaviour
             {
                 turns = 0;
                 army = FastPoolManager.GetPool(Definitions.kSkeletonArmy, null, false).FastInstantiate(null).GetComponent<ArmyController>();
-                army.SpawnArmy(armySize, turnsToGate);
+                army.SpawnArmy(armySize, turnsToGate, life);
                 GameController.instance.hud.ShowMessage("An army is marching on the gate!");
             }
             return;

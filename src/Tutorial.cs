@@ -57,6 +57,7 @@ public class Tutorial : MonoBehaviour
         gc.currentSpawn.transform.position = gc.grid.FindNextFreeCell(element.x, element.y);
         gc.stats.SavePlacehold(gc.currentSpawn.level);
         gc.stats.SaveTiles(gc.grid.tiles);
+        gc.stats.Save();
         gc.hud.ShowMessage("Well done!");
     }
 }

@@ -42,6 +42,9 @@ public class BoardTests
         Assert.Contains("[upgrade] [b1] [b1] [b1] [b2]", Shown);
         Assert.Contains("0 | b1*  b1*", Shown);
         Assert.Contains("cursor at (2.00", Shown);
+        Run("move 4 0");
+        Assert.DoesNotContain("[upgrade]", Shown);
+        Run("move 2 0");
 
         Run("release");
         Assert.DoesNotContain("[upgrade]", Shown);
@@ -74,21 +77,28 @@ public class BoardTests
     [Fact]
     public void WildcardTakesTheHighestLevelThatUpgradesOrBecomesRubble()
     {
-        Start(100, ". . . . . .", ". . . . . .", ". . . . . .", ". . . . . .", ". . . 3 . .", "2 2 . 3 . .");
+        Start(100, "41 41 . . . .", ". . . . . .", ". . . . . .", ". . . . . .", ". . . 3 . .", "2 2 . 3 . .");
         Run("tap 2 0");
         Assert.Equal("2 2 4 0 0 0", Row(0));
         Hand(100);
+        Run("press 2 5");
+        Assert.Contains("[upgrade] [j41] [j41] [j41] [e25]", Shown);
+        Run("release");
+        Assert.Equal("0 0 25 0 0 0", Row(5));
+        Hand(100);
         Run("tap 5 5");
         Assert.Equal(40, Level(5, 5));
-        Assert.Equal(2, gc.stats.Wildcard);
+        Assert.Equal(3, gc.stats.Wildcard);
     }
 
     [Fact]
     public void BulldozerRemovesBuriesOrOpensJunkAndCountsNuke()
     {
-        Start(99, ". . . . . .", ". . . . . .", ". . . . . .", ". . . . . .", "1 . . . 1 .", "3 1 20 1 41 1");
+        Start(99, ". . . . . .", ". . . . . .", ". . . . . .", ". . 21 . . .", "1 . 21 . 1 .", "3 1 20 1 41 1");
         Run("tap 2 0");
-        Assert.Equal(21, Level(2, 0));
+        Assert.Equal("3 1 22 1 41 1", Row(0));
+        Assert.Equal(0, Level(2, 1));
+        Assert.Contains("score 40", Shown);
         Hand(99);
         Run("tap 0 0");
         Assert.Equal(0, Level(0, 0));

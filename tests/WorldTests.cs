@@ -16,10 +16,13 @@ public class WorldTests
         Run("tap 4 4");
         Assert.Equal(0, Level(4, 4));
         Assert.Contains("message: Place a house on cell 1,2", Shown);
+        Run("press 1 2", "move 9 9", "release");
         Run("tap 1 2", "tap 3 2", "tap 2 2");
         Assert.Equal("0 0 2 0 0 0", Row(2));
         Assert.Equal(Definitions.GameStates.playing, gc.currentState);
         Assert.Equal(1, PlayerPrefs.GetInt("TutorialDone"));
+        Load();
+        Assert.Contains("score 60", Shown);
     }
 
     [Fact]
@@ -67,6 +70,7 @@ public class WorldTests
         Hand(1);
         Run("tap 5 4");
         Assert.Contains("army at (2.50, 8.75, 0.00): soldier soldier soldier", Shown);
+        Assert.Equal(10, Field<int>(Army, "hp"));
     }
 
     [Fact]
