@@ -18,7 +18,7 @@ public class AdController : MonoBehaviour {
 
     BannerView bannerAd;
 
-    bool hasAdmobInterstitial = true;
+    bool hasAdmobInterstitial = false;
     bool hasAdmobBanner = false;
     bool hasUnityAds = true;
     bool hasAdColonyAds = false;
@@ -165,7 +165,6 @@ public class AdController : MonoBehaviour {
         ShowVideoAds("rewardedVideo", (bool completed) =>
         {
             if(completed) {
-                vidAds ++;
                 GameController.instance.stats.GrantTurns (50);
                 GameController.instance.hud.ShowNoTurns (false);
             }

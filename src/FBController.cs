@@ -497,6 +497,11 @@ public class FBController : MonoBehaviour
     {
         if (!CheckForAuthentication(result))
             return;
+        // Each fetch replaces the rows of the one before.
+        for (int i = 0; i < facebookContainer.transform.childCount; i++)
+        {
+            Destroy(facebookContainer.transform.GetChild(i).gameObject);
+        }
         int count = 0;
         Debugger.Log(result.RawResult);
         foreach (System.Collections.IList datas in result.ResultDictionary.Values)

@@ -11,7 +11,8 @@ public class FacebookRankingController : MonoBehaviour
 
     /// <summary>
     /// When logged out, this shows the login prompt. When logged in without friends permission, it
-    /// requests that permission; the grant callback then fetches the ranking.
+    /// requests that permission; the grant callback then fetches the ranking. When logged in with it,
+    /// it fetches the ranking.
     /// </summary>
     void OnEnable()
     {
@@ -25,6 +26,10 @@ public class FacebookRankingController : MonoBehaviour
             if (!GameController.instance.social.CanSeeFriends())
             {
                 GameController.instance.social.ReadScoresPermission();
+            }
+            else
+            {
+                GameController.instance.social.FetchFriendsRanking();
             }
             loginFb.SetActive(false); 
         }   

@@ -13,8 +13,6 @@ public class GameOverController : MonoBehaviour
     GameObject share;
     [SerializeField]
     GameObject requestPermission;
-    [SerializeField]
-    GameObject facebookContainer;
 
     public void Showing()
     {
@@ -23,11 +21,6 @@ public class GameOverController : MonoBehaviour
         if (Facebook.Unity.FB.IsLoggedIn)
         {
             gc.social.UpdateScore(gc.stats.score.ToString());
-            // The top five of an earlier showing gives way to the new one.
-            for (int i = 0; i < facebookContainer.transform.childCount; i++)
-            {
-                Destroy(facebookContainer.transform.GetChild(i).gameObject);
-            }
             gc.social.FetchTopScores();
             ShowShare();
             requestPermission.SetActive(!gc.social.CanPostToFB());

@@ -202,7 +202,8 @@ public class BoardTests
         Run("click FBController.LoginFB", "tap 5 5");
         Assert.Equal(Definitions.GameStates.gameover, gc.currentState);
         Assert.Contains("[gameover] 10 Log in Share", Shown);
-        Assert.Contains("10 Player [picture 100x100]", Shown);
+        Run("click FBController.PostPermission");
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(Shown, "10 Player"));
         Assert.Equal(10, Social.bestScores["high_score"]);
         Assert.Equal(1, Social.bestScores["high_turns"]);
 

@@ -110,6 +110,7 @@ public class ServiceTests
         Start();
         Serve();
         Load();
+        AdController.vidAds = 0;
         Until(() => Log.Contains("Ads: banner banner-unit shown"));
         Assert.Equal(100, AdController.interstitialInterval);
         Run("click AdController.ShowStartAd");
@@ -121,6 +122,25 @@ public class ServiceTests
         Run("click AdController.ShowUnityAds", "click GameController.Restart");
         Assert.Contains("coins 400", Shown);
         Assert.Equal(2, Log.Split("Ads: interstitial").Length - 1);
+        Run("click GameController.QuitDo");
+        Assert.Contains("vidAds=3", Log);
+
+        // With interstitials off, the start ad and Restart ask for none.
+        string settings = Path.Combine(System.AppContext.BaseDirectory, "data", "app", "puzzle_castle.php");
+        string line = File.ReadAllText(settings);
+        File.WriteAllText(settings, "1,0,100,1,0,1,1");
+        try
+        {
+            Load();
+            Until(() => Log.Contains("Ads: banner banner-unit shown"));
+            Run("click AdController.ShowStartAd", "click GameController.Restart");
+            Assert.Equal(2, gc.stats.GamesCount);
+            Assert.DoesNotContain("Ads: interstitial", Log);
+        }
+        finally
+        {
+            File.WriteAllText(settings, line);
+        }
     }
 
     [Fact]
@@ -161,7 +181,7 @@ public class ServiceTests
         FB.SetScore("2", "Ann", 1000000);
         FB.SetScore("3", "Bob", 0);
         FB.SetScore("4", "Cid", -5);
-        Run("click FBController.LoginFB", "click HUD.ShowFBRanking true", "click FBController.FetchFriendsRanking");
+        Run("click FBController.LoginFB", "click HUD.ShowFBRanking true");
         Transform rows = Field<GameObject>(gc.social, "facebookRankingContainer").transform;
         string[] ranks = Enumerable.Range(0, rows.childCount).Select(i => rows.GetChild(i).GetChild(2).GetComponent<UnityEngine.UI.Text>().text).ToArray();
         Assert.Equal(Enumerable.Range(1, ranks.Length).Select(r => r.ToString()), ranks);
