@@ -182,6 +182,10 @@ namespace UnityEngine
     {
         public readonly List<AudioClip> played = new List<AudioClip>();
 
-        public void PlayOneShot(AudioClip clip) => played.Add(clip);
+        public void PlayOneShot(AudioClip clip)
+        {
+            played.Add(clip);
+            Debug.Log("Sound: " + clip.name);
+        }
     }
 }
