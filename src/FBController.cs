@@ -72,15 +72,18 @@ public class FBController : MonoBehaviour
     public void LoginFB()
     {
         
-        // The read request and the publish request both report to AuthCallback, so it runs once
-        // for each request.
+        // The SDK takes one login at a time, so the publish request is made when the read request
+        // has answered. Both report to AuthCallback, so it runs once for each request.
         if (!Facebook.Unity.FB.IsLoggedIn)
         {            
             var perms = new List<string>() { "public_profile", "user_friends" };
-            Facebook.Unity.FB.LogInWithReadPermissions(perms, AuthCallback);
+            Facebook.Unity.FB.LogInWithReadPermissions(perms, delegate (Facebook.Unity.ILoginResult result)
+            {
+                AuthCallback(result);
 
-            perms = new List<string>() { "publish_actions" };
-            Facebook.Unity.FB.LogInWithPublishPermissions(perms, AuthCallback);
+                perms = new List<string>() { "publish_actions" };
+                Facebook.Unity.FB.LogInWithPublishPermissions(perms, AuthCallback);
+            });
         
         }
     }
@@ -119,13 +122,15 @@ public class FBController : MonoBehaviour
 
         //resized
         Texture2D resized = ScaleTexture(screenTexture, Screen.width / 3, Screen.height / 3);
+        Destroy(screenTexture);
 
         //image encoding
         byte[] dataToSave = resized.EncodeToPNG();
+        Destroy(resized);
         string destination = System.IO.Path.Combine(Application.persistentDataPath, "screenshot");
-        // The timestamp and device id give each upload a distinct name. The same name forms the
+        // The timestamp and a random id give each upload a distinct name. The same name forms the
         // image link passed to ShareLink after the upload.
-        string fileName = "PuzzleCastle_" + System.DateTime.Now.ToString("yyyyMMddHHmmssffff") + "_" + SystemInfo.deviceUniqueIdentifier + ".png";
+        string fileName = "PuzzleCastle_" + System.DateTime.Now.ToString("yyyyMMddHHmmssffff") + "_" + System.Guid.NewGuid().ToString("N") + ".png";
 
         GameController.instance.hud.SetGameoverActive(true);
 
@@ -333,6 +338,7 @@ public class FBController : MonoBehaviour
         screenTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         screenTexture.Apply();
         byte[] dataToSave = screenTexture.EncodeToPNG();
+        Destroy(screenTexture);
         string destination = System.IO.Path.Combine(Application.persistentDataPath, "screenshot");
         System.IO.File.WriteAllBytes(destination, dataToSave);
 
@@ -411,13 +417,14 @@ public class FBController : MonoBehaviour
         if (!CheckForAuthentication(result))
             return;
         Debugger.Log(result.RawResult) ;
-        Debugger.Log(" " + result.ResultList.Contains("post_id"));
-        if (result != null && result.ResultList.Contains("post_id"))
+        // A photo post answers an object, so the post id is in ResultDictionary and ResultList is null.
+        Debugger.Log(" " + result.ResultDictionary.ContainsKey("post_id"));
+        if (result != null && result.ResultDictionary.ContainsKey("post_id"))
         {
             MyAnalytics.LogSuccess("share photo success");
             print("SSShareCallback update call back " + result.RawResult);
         }
-        if (result != null && result.ResultList.Contains("fail test"))
+        if (result != null && result.ResultList != null && result.ResultList.Contains("fail test"))
         {
             print("fail test");
         }
@@ -489,7 +496,7 @@ public class FBController : MonoBehaviour
         Facebook.Unity.FB.API(user_photo, Facebook.Unity.HttpMethod.GET, delegate (Facebook.Unity.IGraphResult photo)
         {
             // The 100x100 rect matches the height and width asked for in the picture request.
-            newRanking.GetComponent<FBEntry>().SetScore(item["score"].ToString(), ((System.Collections.IDictionary)item["user"])["name"].ToString(), rank.ToString(), Sprite.Create(photo.Texture, new Rect(0, 0, 100, 100), new Vector2()));
+            newRanking.GetComponent<FBEntry>().SetScore(item["score"].ToString(), ((System.Collections.IDictionary)item["user"])["name"].ToString(), rank.ToString(), photo.Texture == null ? null : Sprite.Create(photo.Texture, new Rect(0, 0, 100, 100), new Vector2()));
         });
     }
 
@@ -533,7 +540,7 @@ public class FBController : MonoBehaviour
 
         Facebook.Unity.FB.API(((System.Collections.IDictionary)item["user"])["id"].ToString() + "/picture?type=square&height=100&width=100", Facebook.Unity.HttpMethod.GET, delegate(Facebook.Unity.IGraphResult photo)
         {
-            newFacebook.GetComponent<FBEntry>().SetScore(item["score"].ToString(), ((System.Collections.IDictionary)item["user"])["name"].ToString(), "", Sprite.Create(photo.Texture, new Rect(0, 0, 100, 100), new Vector2()));
+            newFacebook.GetComponent<FBEntry>().SetScore(item["score"].ToString(), ((System.Collections.IDictionary)item["user"])["name"].ToString(), "", photo.Texture == null ? null : Sprite.Create(photo.Texture, new Rect(0, 0, 100, 100), new Vector2()));
         });
     }
 

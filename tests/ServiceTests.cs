@@ -171,6 +171,7 @@ public class ServiceTests
         Assert.Contains("turns 250 · score 0 · coins 1000", Shown);
         Run("click FBController.ShareImage");
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "screenshot")));
+        Assert.Contains("Success=share photo success", Log);
         Assert.True(Open("gameover"));
     }
 
@@ -194,7 +195,7 @@ public class ServiceTests
     public void AnAuthErrorLogsOut()
     {
         Start();
-        Run("click FBController.LoginFB");
+        Run("click FBController.LoginFB", "wait 0.1");
         FB.Deauthorize();
         Run("click FBController.FetchTopScores");
         Assert.False(FB.IsLoggedIn);
@@ -216,6 +217,7 @@ public class ServiceTests
         Run("click GameController.GameOver", "click FBController.LoginFB", "click FBController.ShareFB");
         Until(() => Log.Contains("FB: shared"));
         string name = Log.Split("upload done :")[1].Split('\n')[0].Trim();
+        Assert.DoesNotContain(SystemInfo.deviceUniqueIdentifier, name);
         Assert.True(File.Exists(Path.Combine(System.AppContext.BaseDirectory, "data", name)));
         Assert.Contains("with image http://www.castlegames.example/2048/2048images/" + name, Log);
         Assert.DoesNotContain("Share", Shown);

@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(MonoBehaviour target, string method, float at)> invokes = new List<(MonoBehaviour, string, float)>();
         static readonly List<Object> destroyQueue = new List<Object>();
+        static readonly List<Action> later = new List<Action>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         const BindingFlags Declared = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
@@ -46,6 +47,18 @@ namespace UnityEngine
                 invokes.Remove(call);
                 if (call.target) Send(call.target, call.method);
             }
+            foreach (Action action in later.ToList())
+            {
+                later.Remove(action);
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    Report(e);
+                }
+            }
             Resume(true);
             FlushDestroyed();
             Input.EndFrame();
@@ -64,6 +77,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             destroyQueue.Clear();
+            later.Clear();
             errors.Clear();
             FastPoolManager.Clear();
             Time.timeScale = 1;
@@ -261,6 +275,10 @@ namespace UnityEngine
             if (c.wait is Coroutine inner) return inner.done;
             return Time.frameCount > c.frame;
         }
+
+        // What a stand-in service answers in the next frame, as a dialog that the user closes (not engine API).
+        internal static void Later(Action action) => later.Add(action);
+        internal static bool Pending(Action action) => later.Contains(action);
 
         internal static void Invoke(MonoBehaviour target, string method, float delay) => invokes.Add((target, method, Time.time + delay));
 

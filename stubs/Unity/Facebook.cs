@@ -1,5 +1,7 @@
 // Stand-in for the Facebook SDK (Facebook.Unity), a sign-in and social service. A stand-in user logs in
 // and is granted what is asked; the Graph calls that the game makes are answered from scores kept here.
+// A login dialog answers in the next frame, and a login asked for while one is open is refused. Graph answers
+// are objects, so ResultList is null.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,7 +50,7 @@ namespace Facebook.Unity
         public string RawResult { get; }
         public bool Cancelled { get; }
         public string PostId { get; }
-        public IList<object> ResultList { get; } = new List<object>();
+        public IList<object> ResultList { get; }
         public Texture2D Texture { get; set; }
     }
 
@@ -67,6 +69,7 @@ namespace Facebook.Unity
         static readonly Dictionary<string, (string name, long score)> scores = new Dictionary<string, (string, long)>();
         static bool deauthorized;
         static int posts;
+        static Action login;
 
         // Test hooks: the next login is cancelled; the user removes the app (Graph calls then fail until a new login).
         public static bool CancelNextLogin;
@@ -89,6 +92,17 @@ namespace Facebook.Unity
         public static void LogInWithPublishPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback) => LogIn(permissions, callback);
 
         static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+        {
+            if (login != null && Engine.Pending(login))
+            {
+                callback(new Result(new Dictionary<string, object> { ["error"] = new Dictionary<string, object> { ["message"] = "A login is already in progress" } }));
+                return;
+            }
+            login = () => Answer(permissions, callback);
+            Engine.Later(login);
+        }
+
+        static void Answer(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             if (CancelNextLogin)
             {
