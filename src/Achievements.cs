@@ -166,6 +166,7 @@ public class Achievements : MonoBehaviour {
 		saveProperties = XMLFileProperties.FindPropertyWithID ("Achievement Settings");
 		if (saveProperties == null) {
 			Debugger.Log ("SAVE FAIL TO LOAD");
+			return;
 		} else {
 			Debugger.Log ("LOADED DATA");
 		}
@@ -209,7 +210,7 @@ public class Achievements : MonoBehaviour {
 	/// </summary>
 	public void SaveAchievements (string id) {
 		save.GetType ().GetProperty (id).SetValue (save, true, null);
-		if (XMLLoader.SaveData (saveProperties.XMLProperties, save, false)) {
+		if (saveProperties != null && XMLLoader.SaveData (saveProperties.XMLProperties, save, false)) {
 			Debugger.Log ("SAVED");
 		} else {
 			Debugger.Log ("NO SAVED");

@@ -201,11 +201,11 @@ public class AdController : MonoBehaviour {
 	}
 
     /// <summary>
-    /// complete runs only for ShowResult.Finished. A skipped or failed video, or one shown while
-    /// Unity Ads is not ready, gives no reward.
+    /// complete runs only for ShowResult.Finished. A skipped or failed video, or one asked for while
+    /// Unity Ads is not ready or is turned off by the server, gives no reward.
     /// </summary>
     void ShowVideoAds (string zone, Callback<bool> complete) {
-        if (Advertisement.IsReady())
+        if (hasUnityAds && Advertisement.IsReady())
         {
             Advertisement.Show (zone, new ShowOptions
             {

@@ -65,6 +65,10 @@ public class FadeMe : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
+        if(renderer.Length <= 0)
+        {
+            return;
+        }
 
         // Only the first renderer's alpha is checked. The others are assumed to move in step.
         // Color.Lerp clamps t to 1, so the fade lands exactly on 0 and stops.

@@ -456,7 +456,7 @@ public class HUD : MonoBehaviour {
     }
 
     /// <summary>
-    /// Showing starts the 90 s auto-hide. Hiding resets the availability countdown to 60 s.
+    /// Showing starts the 90 s auto-hide anew. Hiding resets the availability countdown to 60 s.
     /// </summary>
     public void ShowCommericalButton(bool show)
     {
@@ -464,6 +464,7 @@ public class HUD : MonoBehaviour {
         {
             commericalButton.SetActive(true);
             GUIAnimSystem.Instance.MoveIn(commericalButton.transform, false);
+            StopCoroutine("HideCommericalButton");
             StartCoroutine("HideCommericalButton");
         }
         else

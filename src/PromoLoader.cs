@@ -65,6 +65,9 @@ public class PromoLoader : MonoBehaviour {
 
 		yield return www;
 
+		if (www.error != null) {
+			yield break;
+		}
 		www.LoadImageIntoTexture(texture);
 		Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
 		img.sprite = sprite;
